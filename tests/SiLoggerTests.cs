@@ -68,7 +68,7 @@ namespace SmartInspectLogging.Tests
             SiLogger.LogMessage("no reader");
             using var reader = new NamedPipeServerStream("smartinspect", PipeDirection.In);
             SiLogger.LogMessage("reader");
-            reader.WaitForConnection();
+            Assert.True(reader.WaitForConnectionAsync().Wait(5000));
 
             Assert.EndsWith("\tMessage\treader", new StreamReader(reader).ReadLine());
         }
@@ -85,8 +85,9 @@ namespace SmartInspectLogging.Tests
                 SiLogger.LogMessage("message");
                 SiLogger.LogWarning("warning");
 
-                Assert.EndsWith("\tWarning\twarning\n", File.ReadAllText("sic.log"));
-                Assert.DoesNotContain("message", File.ReadAllText("sic.log"));
+                string log = File.ReadAllText("sic.log");
+                Assert.EndsWith("\tWarning\twarning\n", log);
+                Assert.DoesNotContain("message", log);
                 Assert.False(File.Exists(LogFile));
             }
             finally
