@@ -37,7 +37,7 @@ namespace SmartInspectLogging
             // branch, including the level and the enabled flag.
             if (File.Exists(sicFile))
             {
-                SiAuto.Si.LoadConnections(sicFile);
+                SiAuto.Si.LoadConfiguration(sicFile);
             }
             else
             {
@@ -54,7 +54,7 @@ namespace SmartInspectLogging
                 // Set Connection explicitly
                 string cs = $"file(append=true, filename=\"{_logFile}\", maxsize=51200, rotate=daily, maxparts=25, backlog=0, caption=DNAFusion, flushon=error, keepopen=false, level=debug, reconnect=true)";
                 // Also sends to a named pipe for live viewing, reconnecting every 5 seconds.
-                cs += ",pipe(reconnect=true, reconnect.interval=5)";
+                cs += ",pipe(reconnect=true, reconnect.interval=5s)";
                 SiAuto.Si.Connections = cs;
                 // Set Log Level explicitly
                 SiAuto.Si.Level = Level.Debug;

@@ -28,7 +28,7 @@ namespace Gurock.SmartInspect
         public bool Enabled { get; set; }
 
         // Takes connections, appname, level and enabled from key = value lines.
-        public void LoadConnections(string fileName)
+        public void LoadConfiguration(string fileName)
         {
             foreach (string line in File.ReadAllLines(fileName))
             {
